@@ -139,7 +139,7 @@ public class TestLine : MonoBehaviour
         }
         else if (vector3.x > 0 && vector3.y == 0)
         {
-            return 90;
+            return 0;
         }
         else if (vector3.x > 0 && vector3.y < 0)
         {
@@ -147,7 +147,7 @@ public class TestLine : MonoBehaviour
         }
         else if (vector3.x == 0 && vector3.y < 0)
         {
-            return 180;
+            return -90;
         }
         else if (vector3.x < 0 && vector3.y < 0)
         {
@@ -155,7 +155,7 @@ public class TestLine : MonoBehaviour
         }
         else if (vector3.x < 0 && vector3.y == 0)
         {
-            return 270;
+            return 180;
         }
         else if (vector3.x < 0 && vector3.y > 0)
         {

@@ -508,6 +508,7 @@ namespace VirusGame
                         break;
                 }
             }
+            transform.parent.Find("GetReceivePanel").GetComponent<GetReceivePanel>().ShowGetAwardGoods(awards);
         }
     }
 

@@ -101,6 +101,7 @@ namespace VirusGame
                           SimpleSingleton<ByteDance.Union.AdFunctionScript>.Instance.FunctionDispatch("reward_normal_v", () =>
                               {
                                   SimpleSingleton<VirusData>.Instance.User.ResetCount++;
+                                  AccountManager.SaveAccountInfo();
                                   ResetCountTxt.text = "剩余重置点数: " + SimpleSingleton<VirusData>.Instance.User.ResetCount;
                                   RefreshData();
                               });

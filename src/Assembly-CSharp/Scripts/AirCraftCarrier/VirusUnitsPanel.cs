@@ -120,8 +120,8 @@ namespace VirusGame
             this.virusUnitsObjList.Add(gameObject);
             VirusUnitsInfo virusUnitsInfo = new VirusUnitsInfo();
             virusUnitsInfo.UserId = uid;
-            virusUnitsInfo.Index = (long)startIndex;
-            virusUnitsInfo.TargetIndex = (long)endIndex;
+            virusUnitsInfo.Index = startIndex;
+            virusUnitsInfo.TargetIndex = endIndex;
             virusUnitsInfo.Cor = corIndex;
             virusUnitsInfo.Count = count;
             virusUnits.SetInfo(virusUnitsInfo);

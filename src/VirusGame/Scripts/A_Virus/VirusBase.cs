@@ -318,7 +318,7 @@ namespace VirusGame
             }
             else if (_type == SelectType.Choose)
             {
-                if (isChoose) { return; }
+                if (isChoose) { ExecuteWaitChangeType(); return; }
                 isChoose = true;
                 isOperate = false;
                 SimpleSingleton<VirusPlayingData>.Instance.SetContain(this);
@@ -329,7 +329,7 @@ namespace VirusGame
             }
             else if (_type == SelectType.Operate)
             {
-                if (isOperate) { return; }
+                if (isOperate) { ExecuteWaitChangeType(); return; }
                 isOperate = true;
                 isChoose = false;
                 SimpleSingleton<VirusPlayingData>.Instance.SetSelect(this);

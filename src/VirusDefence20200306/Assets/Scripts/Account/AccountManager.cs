@@ -51,7 +51,7 @@ public class AccountManager
         SimpleSingleton<VirusData>.Instance.User.Defense = 1;
         SimpleSingleton<VirusData>.Instance.User.Strength = 1;
         SimpleSingleton<VirusData>.Instance.User.Breed = 1;
-        SimpleSingleton<VirusData>.Instance.User.Cor = 1;
+        SimpleSingleton<VirusData>.Instance.User.Cor = 2;
         SimpleSingleton<VirusData>.Instance.User.Tili = 5;
         SimpleSingleton<VirusData>.Instance.User.PlayerName = nickname;
         SimpleSingleton<VirusData>.Instance.User.unionid = unionid;
@@ -75,6 +75,7 @@ public class AccountManager
         info_json += ("\"PlayerHead\":" + SimpleSingleton<VirusData>.Instance.User.PlayerHead + ",");
         info_json += ("\"Count\":" + SimpleSingleton<VirusData>.Instance.User.Count + ",");
         info_json += ("\"PlayerLv\":" + SimpleSingleton<VirusData>.Instance.User.PlayerLv + ",");
+        info_json += ("\"ResetCount\":" + SimpleSingleton<VirusData>.Instance.User.ResetCount + ",");
         info_json += ("\"Speed\":" + SimpleSingleton<VirusData>.Instance.User.Speed + ",");
         info_json += ("\"Defense\":" + SimpleSingleton<VirusData>.Instance.User.Defense + ",");
         info_json += ("\"Strength\":" + SimpleSingleton<VirusData>.Instance.User.Strength + ",");
@@ -139,7 +140,7 @@ public class AccountManager
             string unionid = "";
             JsonUtil.TryGetValue(LJsonData, "unionid", out unionid);
             string headUrl = "";
-            JsonUtil.TryGetValue(LJsonData, "headUrl", out headUrl);
+            JsonUtil.TryGetValue(LJsonData, "headurl", out headUrl);
             string Sign = "";
             JsonUtil.TryGetValue(LJsonData, "Sign", out Sign);
             int Tili = 0;

@@ -29,6 +29,32 @@ namespace VirusGame
 
 
         #endregion
+
+        #region 通关与排行
+
+        public Dictionary<int, PassLevelInfo> PassLevelDic = new Dictionary<int, PassLevelInfo>();
+
+        public List<RankModel> RankList = new List<RankModel>();
+
+        /// <summary>
+        /// 刷新排行：没有排行服务器，只有本地玩家，分数为已通关卡最高分之和
+        /// </summary>
+        public void RefreshRankData()
+        {
+            int score = 0;
+            foreach (var info in PassLevelDic.Values)
+            {
+                score += info.MaxScore;
+            }
+            RankList.Clear();
+            RankList.Add(new RankModel(1, User.PlayerID, score, User.PlayerName));
+            if (SimpleSingleton<VirusApp>.Instance.RankPanelScripts)
+            {
+                SimpleSingleton<VirusApp>.Instance.RankPanelScripts.RefreshRankPanel();
+            }
+        }
+
+        #endregion
     }
 
     public class LevelInfo
