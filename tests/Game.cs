@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -48,7 +49,7 @@ namespace VirusGame.Tests
         {
             LoggedIn();
             Click("VirusMainPanel/PassBtn");
-            Click(Content + "/LvItem(Clone)", n);
+            Click(Content + "/LvItem(Clone)[" + n + "]");
         }
 
         public static void Tick(int frames)
@@ -56,34 +57,33 @@ namespace VirusGame.Tests
             for (int i = 0; i < frames; i++) StandIn.Step();
         }
 
-        /// <summary>The object at the path below the root; the n-th of the last name. Nothing is made.</summary>
-        public static GameObject Find(string path, int n = 1)
+        /// <summary>The object at the path below the root ("name[N]": the N-th of that name). Nothing is made.</summary>
+        public static GameObject Find(string path)
         {
             Transform t = Root.transform;
-            var names = path.Split('/');
-            for (int k = 0; k < names.Length; k++)
+            foreach (var part in path.Split('/'))
             {
-                int left = k == names.Length - 1 ? n : 1;
+                var m = Regex.Match(part, @"^(.*)\[(\d+)\]$");
+                int left = m.Success ? int.Parse(m.Groups[2].Value) : 1;
                 Transform next = null;
                 for (int i = 0; i < t.childCount && next == null; i++)
                 {
-                    if (t.GetChild(i).name == names[k] && --left == 0) next = t.GetChild(i);
+                    if (t.GetChild(i).name == (m.Success ? m.Groups[1].Value : part) && --left == 0) next = t.GetChild(i);
                 }
-                t = next;
-                if (t == null) return null;
+                if ((t = next) == null) return null;
             }
             return t.gameObject;
         }
 
         public static bool Shown(string path) => Find(path)?.activeInHierarchy == true;
-        public static string Text(string path, int n = 1) => Find(path, n).GetComponents<Text>().Single().text;
+        public static string Text(string path) => Find(path).GetComponents<Text>().Single().text;
+        public static T Widget<T>(string path) => Find(path).GetComponents<T>().Single();
 
         /// <summary>Clicks a shown button, then one frame runs.</summary>
-        public static void Click(string path, int n = 1)
+        public static void Click(string path)
         {
-            var go = Find(path, n);
-            Assert.True(go.activeInHierarchy, path + " is hidden");
-            go.GetComponents<Button>().Single().onClick.Invoke();
+            Assert.True(Shown(path), path + " is hidden");
+            Widget<Button>(path).onClick.Invoke();
             StandIn.Step();
         }
 
