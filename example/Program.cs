@@ -143,6 +143,9 @@ void Show(GameObject go, int depth)
     var l = go.transform.localPosition;
     var p = go.transform.position;
     var at = l.x != 0 || l.y != 0 ? $" @({p.x:0.##}, {p.y:0.##})" : "";
+    var r = go.transform.localRotation.eulerAngles;
+    var size = go.transform.sizeDelta;
+    at += (r.z != 0 ? $" rot={r.z:0.##}" : "") + (size.x != 0 || size.y != 0 ? $" size={size.x:0.##}x{size.y:0.##}" : "");
     if (!go.activeSelf)
     {
         Console.WriteLine($"{new string(' ', depth * 2)}{go.name}{at} (hidden)");
