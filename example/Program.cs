@@ -43,7 +43,9 @@ void Run(string[] w)
             for (int i = 0; i < int.Parse(w[1]); i++) StandIn.Step();
             break;
         case "click":
-            Widget<Button>(w[1]).onClick.Invoke();
+            var button = Widget<Button>(w[1]);
+            if (!button.interactable) throw new Exception(w[1] + " is not interactable");
+            button.onClick.Invoke();
             break;
         case "toggle":
             Widget<Toggle>(w[1]).isOn = true;

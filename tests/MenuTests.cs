@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using GarleTix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -75,6 +76,7 @@ namespace VirusGame.Tests
             Click(Attr + "attribute/btn_reset");
             Click("NoticePanel/main/bg/btn_sure");
             Assert.Equal(1, User.ResetCount);
+            Assert.Contains("\"ResetCount\":1", AESHelper.Decrypt(Read("virusToken.txt"), AESHelper.key));
             Click(Attr + "attribute/Speed/SubBtn");
             Assert.Equal((1, 1, 0), (User.Speed, User.Count, User.ResetCount));
             Boot(Dir);
