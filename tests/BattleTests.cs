@@ -181,7 +181,7 @@ namespace VirusGame.Tests
             Assert.False(Shown(Lost));
             int time = Playing.UseTime;
             Assert.Equal("关卡 #1", Text(Win + "/result/Level"));
-            Assert.Equal(SimpleSingleton<VirusTools>.Instance.GetTimeStr(time), Text(Win + "/result/time"));
+            Assert.Equal($"00:{time / 60:D2}:{time % 60:D2}", Text(Win + "/result/time"));
             Assert.Equal((360000 / time).ToString(), Text(Win + "/result/score"));
             Assert.Equal(Text(Win + "/result/score"), Text(Win + "/result/maxScore"));
             Assert.Contains("{\"Level\":1,\"UseTime\":\"" + Text(Win + "/result/time") + "\"", Read("PassLevelInfo.txt"));

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0, 0);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector3
@@ -75,7 +74,6 @@ namespace UnityEngine
     {
         public static float time => StandIn.frame * 0.02f;
         public static float deltaTime => 0.02f;
-        public static float fixedDeltaTime => 0.02f;
     }
 
     public static class Input
