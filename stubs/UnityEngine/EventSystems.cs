@@ -45,9 +45,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        internal override Component CopyTo(GameObject owner)
+        internal override Component CloneValues()
         {
-            var copy = (EventTrigger)base.CopyTo(owner);
+            var copy = (EventTrigger)base.CloneValues();
             copy.triggers = new List<Entry>();
             return copy;
         }

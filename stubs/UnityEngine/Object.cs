@@ -43,7 +43,7 @@ namespace UnityEngine
             foreach (var component in source.components.Skip(1))
             {
                 if (component is MonoBehaviour) copy.AddComponent(component.GetType());
-                else copy.Attach(component.CopyTo(copy));
+                else copy.Attach(component.CloneValues());
             }
             return copy;
         }
@@ -72,8 +72,6 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelf_ = true;
-
         public GameObject(string name = "New Game Object")
         {
             this.name = name;
@@ -82,14 +80,14 @@ namespace UnityEngine
         }
 
         public RectTransform transform => (RectTransform)components[0];
-        public bool activeSelf { get => activeSelf_; internal set => activeSelf_ = value; }
-        public bool activeInHierarchy => activeSelf_ && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeSelf { get; internal set; } = true;
+        public bool activeInHierarchy => activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
-            if (activeSelf_ == value) return;
+            if (activeSelf == value) return;
             bool was = activeInHierarchy;
-            activeSelf_ = value;
+            activeSelf = value;
             if (was != activeInHierarchy) Propagate(this, !was);
         }
 
@@ -107,7 +105,7 @@ namespace UnityEngine
             }
             foreach (var child in go.transform.children.ToArray())
             {
-                if (child.gameObject.activeSelf_) Propagate(child.gameObject, active);
+                if (child.gameObject.activeSelf) Propagate(child.gameObject, active);
             }
         }
 
@@ -177,7 +175,7 @@ namespace UnityEngine
         }
 
         /// <summary>A copy of this widget's values (not its listeners) for Instantiate.</summary>
-        internal virtual Component CopyTo(GameObject owner) => (Component)MemberwiseClone();
+        internal virtual Component CloneValues() => (Component)MemberwiseClone();
     }
 
     public class Behaviour : Component

@@ -8,9 +8,9 @@ namespace UnityEngine.UI
         public bool interactable = true;
         public UnityEvent onClick { get; private set; } = new UnityEvent();
 
-        internal override Component CopyTo(GameObject owner)
+        internal override Component CloneValues()
         {
-            var copy = (Button)base.CopyTo(owner);
+            var copy = (Button)base.CloneValues();
             copy.onClick = new UnityEvent();
             return copy;
         }
@@ -50,9 +50,9 @@ namespace UnityEngine.UI
             }
         }
 
-        internal override Component CopyTo(GameObject owner)
+        internal override Component CloneValues()
         {
-            var copy = (Slider)base.CopyTo(owner);
+            var copy = (Slider)base.CloneValues();
             copy.onValueChanged = new UnityEvent<float>();
             return copy;
         }
@@ -75,9 +75,9 @@ namespace UnityEngine.UI
             }
         }
 
-        internal override Component CopyTo(GameObject owner)
+        internal override Component CloneValues()
         {
-            var copy = (Toggle)base.CopyTo(owner);
+            var copy = (Toggle)base.CloneValues();
             copy.onValueChanged = new UnityEvent<bool>();
             return copy;
         }
