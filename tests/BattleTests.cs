@@ -203,7 +203,7 @@ namespace VirusGame.Tests
             QuietBattle();
             Drag(At(1), At(3));
             Arrive(1, 2, Robot, 500);
-            Assert.True(Shown(Win));//无场景：结果出来前胜负面板都显示着，结果隐藏其一
+            Assert.False(Shown(Panel + "GameOverPanel"));//结果出来前结算面板关着
             TickUntil(() => UnitsOf(User.PlayerID) == 0, 500);
             Arrive(3, 2, Robot, 500);
             Assert.True(Shown(Lost));

@@ -14,6 +14,7 @@ namespace VirusGame.Tests
             Boot();
             Assert.True(Shown("VirusLoginPanel/loginBtn"));
             Assert.False(Shown("VirusMainPanel"));
+            Assert.False(Shown("NoticePanel/main"));
             Assert.Equal(205, SimpleSingleton<VirusData>.Instance.LevelInfoList.Count);
             Assert.Equal(205, SimpleSingleton<VirusData>.Instance.LevelInfoList[204].level);
             Assert.Equal(4, SimpleSingleton<VirusData>.Instance.LevelInfoList[0].VirusBaseList.Count);

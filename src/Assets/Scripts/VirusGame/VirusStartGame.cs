@@ -23,12 +23,15 @@ namespace VirusGame
             gameObject.AddComponent<PassLevelMananger>();
 
             transform.Find("NoticePanel").gameObject.AddComponent<NoticePanel>();
+            //场景里提示框和结算面板是关着的
+            transform.Find("NoticePanel/main").gameObject.SetActive(false);
             loginPanel = transform.Find("VirusLoginPanel").gameObject;
             loginPanel.AddComponent<VirusLoginPanel>();
             mainPanel = transform.Find("VirusMainPanel").gameObject;
             mainPanel.AddComponent<VirusMainPanel>();
             //战斗界面模板，每局复制一份
             gamePanelTemplate = transform.Find("VirusGamePanel").gameObject;
+            gamePanelTemplate.transform.Find("GameOverPanel").gameObject.SetActive(false);
             gamePanelTemplate.SetActive(false);
         }
 
