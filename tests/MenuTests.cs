@@ -182,18 +182,18 @@ namespace VirusGame.Tests
                 Click(Info + "namebg/sureBtn");
                 Assert.Equal(name, User.PlayerName);
             }
-            Widget<InputField>(Info + "namebg/InputField").text = "病毒王";
+            Widget<InputField>(Info + "namebg/InputField").text = "病\"毒\\王";
             Click(Info + "namebg/sureBtn");
-            Assert.Equal("病毒王", Text("VirusMainPanel/userName"));
+            Assert.Equal("病\"毒\\王", Text("VirusMainPanel/userName"));
             Widget<InputField>(Info + "sign/InputField").text = "123456789012345";
             Click(Info + "sign/sureBtn");
             Assert.Equal("什么也没说", Text(Info + "sign"));
-            Widget<InputField>(Info + "sign/InputField").text = "hello";
+            Widget<InputField>(Info + "sign/InputField").text = "say \"hi\"";
             Click(Info + "sign/sureBtn");
             Widget<Toggle>(Info + "headPanel/3").isOn = true;
             Assert.Equal("1", Text(Info + "lv"));
             Boot(Dir);
-            Assert.Equal(("病毒王", "hello", 3), (User.PlayerName, User.Sign, User.PlayerHead));
+            Assert.Equal(("病\"毒\\王", "say \"hi\"", 3), (User.PlayerName, User.Sign, User.PlayerHead));
         }
 
         [Fact]

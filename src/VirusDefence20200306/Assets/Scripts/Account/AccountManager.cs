@@ -28,9 +28,9 @@ public class AccountManager
         info_json += ("\"Breed\":" + 1 + ",");
         info_json += ("\"Cor\":" + 2 + ",");
         info_json += ("\"Tili\":" + 5 + ",");
-        info_json += ("\"PlayerName\":\"" + nickname + "\",");
-        info_json += ("\"unionid\":\"" + unionid + "\",");
-        info_json += ("\"headurl\":\"" + headurl + "\",");
+        info_json += ("\"PlayerName\":\"" + EscapeJson(nickname) + "\",");
+        info_json += ("\"unionid\":\"" + EscapeJson(unionid) + "\",");
+        info_json += ("\"headurl\":\"" + EscapeJson(headurl) + "\",");
         info_json += "\"Sign\":\"" + "" + "\"";
 
         info_json += "}";
@@ -81,11 +81,11 @@ public class AccountManager
         info_json += ("\"Strength\":" + SimpleSingleton<VirusData>.Instance.User.Strength + ",");
         info_json += ("\"Breed\":" + SimpleSingleton<VirusData>.Instance.User.Breed + ",");
         info_json += ("\"Cor\":" + SimpleSingleton<VirusData>.Instance.User.Cor + ",");
-        info_json += ("\"PlayerName\":\"" + SimpleSingleton<VirusData>.Instance.User.PlayerName + "\",");
-        info_json += ("\"unionid\":\"" + SimpleSingleton<VirusData>.Instance.User.unionid + "\",");
-        info_json += ("\"headurl\":\"" + SimpleSingleton<VirusData>.Instance.User.headUrl + "\",");
+        info_json += ("\"PlayerName\":\"" + EscapeJson(SimpleSingleton<VirusData>.Instance.User.PlayerName) + "\",");
+        info_json += ("\"unionid\":\"" + EscapeJson(SimpleSingleton<VirusData>.Instance.User.unionid) + "\",");
+        info_json += ("\"headurl\":\"" + EscapeJson(SimpleSingleton<VirusData>.Instance.User.headUrl) + "\",");
         info_json += ("\"Tili\":" + SimpleSingleton<VirusData>.Instance.User.Tili + ",");
-        info_json += "\"Sign\":\"" + SimpleSingleton<VirusData>.Instance.User.Sign + "\"";
+        info_json += "\"Sign\":\"" + EscapeJson(SimpleSingleton<VirusData>.Instance.User.Sign) + "\"";
             
         info_json += "}";
 
@@ -182,6 +182,14 @@ public class AccountManager
         {
             return false;
         }
+    }
+
+    /// <summary>
+    /// 转义Json字符串里的反斜杠和引号
+    /// </summary>
+    private static string EscapeJson(string value)
+    {
+        return value?.Replace("\\", "\\\\").Replace("\"", "\\\"");
     }
 
     #endregion
