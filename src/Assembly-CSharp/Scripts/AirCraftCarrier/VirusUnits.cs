@@ -51,7 +51,7 @@ namespace VirusGame
                 if (this.speed > 1f)
                 {
                     extra = this.speed / 100f;
-                    if (extra >= 20f)
+                    if (extra >= 0.2f)
                     {
                         extra = 0.2f;
                     }

@@ -16,11 +16,11 @@ namespace GarleTix
             byte[] keyArray = UTF8Encoding.UTF8.GetBytes(key);
             byte[] ivArray = new byte[16];
             byte[] toEncryptArray = UTF8Encoding.UTF8.GetBytes(toEncrypt);
-            RijndaelManaged rDel = new RijndaelManaged();
+            using RijndaelManaged rDel = new RijndaelManaged();
             rDel.Key = keyArray;
             rDel.Mode = CipherMode.ECB;
             rDel.Padding = PaddingMode.PKCS7;
-            ICryptoTransform cTransform = rDel.CreateEncryptor(keyArray, ivArray);
+            using ICryptoTransform cTransform = rDel.CreateEncryptor(keyArray, ivArray);
             byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
             string str = Convert.ToBase64String(resultArray, 0, resultArray.Length);
 
@@ -39,11 +39,11 @@ namespace GarleTix
                 byte[] keyArray = UTF8Encoding.UTF8.GetBytes(key);
                 byte[] toEncryptArray = Convert.FromBase64String(toDecrypt);
                 byte[] ivArray = new byte[16];
-                RijndaelManaged rDel = new RijndaelManaged();
+                using RijndaelManaged rDel = new RijndaelManaged();
                 rDel.Key = keyArray;
                 rDel.Mode = CipherMode.ECB;
                 rDel.Padding = PaddingMode.PKCS7;
-                ICryptoTransform cTransform = rDel.CreateDecryptor(keyArray, ivArray);
+                using ICryptoTransform cTransform = rDel.CreateDecryptor(keyArray, ivArray);
                 byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
                 return UTF8Encoding.UTF8.GetString(resultArray);
             }

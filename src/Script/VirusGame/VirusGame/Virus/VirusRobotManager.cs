@@ -20,7 +20,7 @@ namespace VirusGame
         private PlayerInfo GetRobotAttribute(int grade)
         {
             PlayerInfo playerInfo = new PlayerInfo();
-            int id = UnityEngine.Random.Range(10000, 999999);
+            int id = UnityEngine.Random.Range(100000, 999999);
             while (VirusRobotDic.ContainsKey(id))
             {
                 id = UnityEngine.Random.Range(100000, 999999);

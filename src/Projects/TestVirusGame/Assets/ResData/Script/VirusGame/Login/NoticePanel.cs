@@ -36,11 +36,12 @@ namespace VirusGame
             obj_main.transform.Find("bg/btn_sure").GetComponent<Button>().onClick.AddListener(() =>
             {
                 VirusMusic.instance.PlayAudioEffect("virusclick");
-                if(callback!=null)
-                {
-                    callback();
-                }
+                Action call = callback;
                 Close();
+                if(call!=null)
+                {
+                    call();
+                }
             });
         }
 

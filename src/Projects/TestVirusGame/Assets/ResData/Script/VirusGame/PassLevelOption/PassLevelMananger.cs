@@ -67,8 +67,9 @@ namespace VirusGame
             }
             if (isAdd)
             {
-                result = result.Substring(0, result.Length - 1) + "]";
+                result = result.Substring(0, result.Length - 1);
             }
+            result += "]";
             FileTools.CreateFolder(Application.persistentDataPath, "VirusInfo");
             FileTools.CreateFile(SimpleSingleton<VirusData>.Instance.VirusDataPath + "/VirusInfo", "PassLevelInfo.txt", result);
         }
