@@ -80,7 +80,7 @@ namespace VirusGame
             this.UnitsInfo = _info;
             this.start = SimpleSingleton<VirusPlayingData>.Instance.GetVirusBaseByIndex(this.UnitsInfo.Index);
             this.userId = this.start.userId;
-            this.speed = (float)this.start.playerInfo.Speed;
+            this.speed = this.start.playerInfo.Speed;
             this.end = SimpleSingleton<VirusPlayingData>.Instance.GetVirusBaseByIndex(this.UnitsInfo.TargetIndex);
             this.Create(this.GetCount(_info.Count), _info.Cor, this.end.transform.position);
         }
@@ -119,45 +119,45 @@ namespace VirusGame
             int radius = (int)this.start.Radius;
             for (int i = 0; i < _countList.Count; i++)
             {
-                Vector3 a = this.start.transform.localPosition + this.GetRandomPos(radius);
-                a.z = 0f;
-                GameObject gameObject = null;
+                Vector3 startPos = this.start.transform.localPosition + this.GetRandomPos(radius);
+                startPos.z = 0f;
+                GameObject unit = null;
                 if (corIndex == 1)
                 {
-                    gameObject = UnityEngine.Object.Instantiate<GameObject>(this.item1);
+                    unit = UnityEngine.Object.Instantiate<GameObject>(this.item1);
                 }
                 else if (corIndex == 2)
                 {
-                    gameObject = UnityEngine.Object.Instantiate<GameObject>(this.item2);
+                    unit = UnityEngine.Object.Instantiate<GameObject>(this.item2);
                 }
                 else if (corIndex == 3)
                 {
-                    gameObject = UnityEngine.Object.Instantiate<GameObject>(this.item3);
+                    unit = UnityEngine.Object.Instantiate<GameObject>(this.item3);
                 }
                 else if (corIndex == 4)
                 {
-                    gameObject = UnityEngine.Object.Instantiate<GameObject>(this.item4);
+                    unit = UnityEngine.Object.Instantiate<GameObject>(this.item4);
                 }
                 else if (corIndex == 5)
                 {
-                    gameObject = UnityEngine.Object.Instantiate<GameObject>(this.item5);
+                    unit = UnityEngine.Object.Instantiate<GameObject>(this.item5);
                 }
-                gameObject.transform.SetParent(base.transform);
-                gameObject.transform.localPosition = a;
-                gameObject.transform.localScale = Vector3.one;
-                gameObject.transform.localRotation = Quaternion.Euler(Vector3.zero);
-                double angle = SimpleSingleton<VirusTools>.Instance.GetAngle(gameObject.transform.localPosition, this.end.transform.localPosition);
-                float ang = this.GetUnitdAngle(gameObject.transform.position, this.end.transform.position, (float)angle);
-                gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, ang);
-                gameObject.name = "VirusUnits-Item_" + this.Index + "_" + i;
-                gameObject.SetActive(true);
-                List<Vector3> list = this.GetMoveRoute(this.start, this.end, gameObject);
-                this.WalkInfos.Add(new ObjWalkInfo(gameObject, list, _countList[i]));
-                this.UseItems.Add(gameObject);
+                unit.transform.SetParent(base.transform);
+                unit.transform.localPosition = startPos;
+                unit.transform.localScale = Vector3.one;
+                unit.transform.localRotation = Quaternion.Euler(Vector3.zero);
+                double angle = SimpleSingleton<VirusTools>.Instance.GetAngle(unit.transform.localPosition, this.end.transform.localPosition);
+                float ang = this.GetUnitAngle(unit.transform.position, this.end.transform.position, (float)angle);
+                unit.transform.localRotation = Quaternion.Euler(0f, 0f, ang);
+                unit.name = "VirusUnits-Item_" + this.Index + "_" + i;
+                unit.SetActive(true);
+                List<Vector3> route = this.GetMoveRoute(this.start, this.end, unit);
+                this.WalkInfos.Add(new ObjWalkInfo(unit, route, _countList[i]));
+                this.UseItems.Add(unit);
             }
         }
 
-        private float GetUnitdAngle(Vector3 start, Vector3 end, float angle)
+        private float GetUnitAngle(Vector3 start, Vector3 end, float angle)
         {
             if (angle < 0f)
             {
@@ -196,11 +196,11 @@ namespace VirusGame
 
         private Vector3 GetRandomPos(int radius)
         {
-            int num = UnityEngine.Random.Range(0, radius / 2);
-            int num2 = UnityEngine.Random.Range(0, radius / 2);
-            bool flag = UnityEngine.Random.Range(0, 100) % 2 == 0;
-            bool flag2 = UnityEngine.Random.Range(0, 100) % 2 == 0;
-            return new Vector3(flag ? ((float)num) : ((float)(-(float)num)), flag2 ? ((float)num2) : ((float)(-(float)num2)), 0f);
+            int x = UnityEngine.Random.Range(0, radius / 2);
+            int y = UnityEngine.Random.Range(0, radius / 2);
+            bool isPositiveX = UnityEngine.Random.Range(0, 100) % 2 == 0;
+            bool isPositiveY = UnityEngine.Random.Range(0, 100) % 2 == 0;
+            return new Vector3(isPositiveX ? x : -x, isPositiveY ? y : -y, 0f);
         }
 
         private List<Vector3> GetMoveRoute(VirusBase start, VirusBase end, GameObject unit)
@@ -210,27 +210,25 @@ namespace VirusGame
 
         public List<Vector3> GetRouteList(VirusBase myVirus, VirusBase end, GameObject unit)
         {
-            Vector3 position = unit.transform.position;
-            Vector3 position2 = end.transform.position;
-            Vector3 vector = this.VirusGame.InverseTransformPoint(position);
-            Vector3 vector2 = this.VirusGame.InverseTransformPoint(position2);
-            vector.z = 0f;
-            vector2.z = 0f;
-            float num = Vector3.Distance(vector, vector2) - end.Radius;
-            double num2 = (double)SimpleSingleton<VirusTools>.Instance.GetAngle(vector, vector2) / 180.0 * 3.1415926535897931;
-            List<Vector3> list = new List<Vector3>();
-            float num3 = 50f;
-            while (num3 < num)
+            Vector3 startPos = this.VirusGame.InverseTransformPoint(unit.transform.position);
+            Vector3 endPos = this.VirusGame.InverseTransformPoint(end.transform.position);
+            startPos.z = 0f;
+            endPos.z = 0f;
+            float distance = Vector3.Distance(startPos, endPos) - end.Radius;
+            double radian = SimpleSingleton<VirusTools>.Instance.GetAngle(startPos, endPos) / 180.0 * Math.PI;
+            List<Vector3> routePos = new List<Vector3>();
+            float step = 50f;
+            while (step < distance)
             {
-                double num4 = (double)num3 * Math.Sin(num2);
-                double num5 = (double)num3 * Math.Cos(num2);
-                Vector3 item = new Vector3((float)((double)unit.transform.localPosition.x + num5), (float)((double)unit.transform.localPosition.y + num4), 0f);
-                list.Add(item);
-                num3 += 50f;
+                double addY = step * Math.Sin(radian);
+                double addX = step * Math.Cos(radian);
+                Vector3 item = new Vector3((float)(unit.transform.localPosition.x + addX), (float)(unit.transform.localPosition.y + addY), 0f);
+                routePos.Add(item);
+                step += 50f;
             }
-            Vector3 item2 = new Vector3((float)((double)unit.transform.localPosition.x + (double)num * Math.Cos(num2)), (float)((double)unit.transform.localPosition.y + (double)num * Math.Sin(num2)), 0f);
-            list.Add(item2);
-            return new List<Vector3>(this.GetRingPos(myVirus, end, list));
+            Vector3 lastPos = new Vector3((float)(unit.transform.localPosition.x + distance * Math.Cos(radian)), (float)(unit.transform.localPosition.y + distance * Math.Sin(radian)), 0f);
+            routePos.Add(lastPos);
+            return new List<Vector3>(this.GetRingPos(myVirus, end, routePos));
         }
 
         private List<Vector3> GetRingPos(VirusBase myVirus, VirusBase end, List<Vector3> routePos)
@@ -238,24 +236,23 @@ namespace VirusGame
             List<Vector3> list = new List<Vector3>();
             for (int i = 0; i < routePos.Count; i++)
             {
-                bool flag = true;
+                bool isOutside = true;
                 foreach (VirusBase virusBase in SimpleSingleton<VirusPlayingData>.Instance.AllVirusBases.Values)
                 {
                     if (virusBase.Index != myVirus.Index && virusBase.Index != end.Index && Vector3.Distance(this.VirusGame.InverseTransformPoint(virusBase.transform.position), routePos[i]) <= virusBase.Radius)
                     {
-                        int num = -1;
-                        List<Vector3> list2 = this.CheckHaveNearCount(routePos, virusBase, i, ref num);
-                        if (list2.Count > 1)
+                        int endIndex = -1;
+                        List<Vector3> inside = this.CheckHaveNearCount(routePos, virusBase, i, ref endIndex);
+                        if (inside.Count > 1)
                         {
-                            if (num > 0 && num < routePos.Count)
+                            if (endIndex > 0 && endIndex < routePos.Count)
                             {
-                                while (i < num)
+                                while (i < endIndex)
                                 {
-                                    int j = i;
-                                    i = j + 1;
+                                    i++;
                                 }
                             }
-                            List<Vector3> lineByTwoSpotAndCenter = this.GetNewSpotWithTwo(virusBase, list2);
+                            List<Vector3> lineByTwoSpotAndCenter = this.GetNewSpotWithTwo(virusBase, inside);
                             list.AddRange(lineByTwoSpotAndCenter);
                         }
                         else
@@ -263,11 +260,11 @@ namespace VirusGame
                             Vector3 item = this.GetCircularSpot(virusBase, routePos[i]);
                             list.Add(item);
                         }
-                        flag = false;
+                        isOutside = false;
                         break;
                     }
                 }
-                if (flag)
+                if (isOutside)
                 {
                     list.Add(routePos[i]);
                 }
@@ -296,12 +293,12 @@ namespace VirusGame
 
         private Vector3 GetCircularSpot(VirusBase virus, Vector3 spot)
         {
-            Vector3 vector = this.VirusGame.InverseTransformPoint(virus.transform.position);
-            vector.z = 0f;
-            double num = (double)SimpleSingleton<VirusTools>.Instance.GetAngle(vector, spot) / 180.0 * 3.1415926535897931;
-            double num2 = (double)virus.Radius * Math.Sin(num);
-            double num3 = (double)virus.Radius * Math.Cos(num);
-            return new Vector3((float)((double)virus.transform.localPosition.x + num3), (float)((double)virus.transform.localPosition.y + num2), 0f);
+            Vector3 center = this.VirusGame.InverseTransformPoint(virus.transform.position);
+            center.z = 0f;
+            double radian = SimpleSingleton<VirusTools>.Instance.GetAngle(center, spot) / 180.0 * Math.PI;
+            double addY = virus.Radius * Math.Sin(radian);
+            double addX = virus.Radius * Math.Cos(radian);
+            return new Vector3((float)(virus.transform.localPosition.x + addX), (float)(virus.transform.localPosition.y + addY), 0f);
         }
 
         private List<Vector3> GetNewSpotWithTwo(VirusBase nearVirus, List<Vector3> inside)
@@ -322,36 +319,36 @@ namespace VirusGame
         private List<Vector3> GetLineByTwoSpotAndCenter(VirusBase virus, Vector3 oneSpot, Vector3 twoSpot)
         {
             List<Vector3> list = new List<Vector3>();
-            float num = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, oneSpot);
-            float num2 = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, twoSpot);
-            bool angle = this.GetAngle(ref num, ref num2);
-            if (num == num2)
+            float oneAngle = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, oneSpot);
+            float twoAngle = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, twoSpot);
+            bool isAnticlockwise = this.GetAngle(ref oneAngle, ref twoAngle);
+            if (oneAngle == twoAngle)
             {
                 list.Add(oneSpot);
                 return list;
             }
-            if (angle)
+            if (isAnticlockwise)
             {
-                while (num <= num2)
+                while (oneAngle <= twoAngle)
                 {
-                    num += 20f;
-                    double num3 = (double)num / 180.0 * 3.1415926535897931;
-                    double num4 = (double)virus.Radius * Math.Sin(num3);
-                    double num5 = (double)virus.Radius * Math.Cos(num3);
-                    Vector3 item = new Vector3((float)((double)virus.transform.localPosition.x + num5), (float)((double)virus.transform.localPosition.y + num4), 0f);
+                    oneAngle += 20f;
+                    double radian = oneAngle / 180.0 * Math.PI;
+                    double addY = virus.Radius * Math.Sin(radian);
+                    double addX = virus.Radius * Math.Cos(radian);
+                    Vector3 item = new Vector3((float)(virus.transform.localPosition.x + addX), (float)(virus.transform.localPosition.y + addY), 0f);
                     list.Add(item);
                 }
             }
             else
             {
-                while (num >= num2)
+                while (oneAngle >= twoAngle)
                 {
-                    num -= 20f;
-                    double num6 = (double)num / 180.0 * 3.1415926535897931;
-                    double num7 = (double)virus.Radius * Math.Sin(num6);
-                    double num8 = (double)virus.Radius * Math.Cos(num6);
-                    Vector3 item2 = new Vector3((float)((double)virus.transform.localPosition.x + num8), (float)((double)virus.transform.localPosition.y + num7), 0f);
-                    list.Add(item2);
+                    oneAngle -= 20f;
+                    double radian = oneAngle / 180.0 * Math.PI;
+                    double addY = virus.Radius * Math.Sin(radian);
+                    double addX = virus.Radius * Math.Cos(radian);
+                    Vector3 item = new Vector3((float)(virus.transform.localPosition.x + addX), (float)(virus.transform.localPosition.y + addY), 0f);
+                    list.Add(item);
                 }
             }
             return list;

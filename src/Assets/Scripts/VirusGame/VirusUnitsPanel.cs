@@ -24,12 +24,12 @@ namespace VirusGame
             {
                 return;
             }
-            List<long> list = new List<long>(this.VirusUnitsReachingList);
-            for (int i = 0; i < list.Count; i++)
+            List<long> reachingList = new List<long>(this.VirusUnitsReachingList);
+            for (int i = 0; i < reachingList.Count; i++)
             {
                 for (int j = 0; j < this.virusUnitsObjList.Count; j++)
                 {
-                    if (this.virusUnitsObjList[j].GetComponent<VirusUnits>().Index == list[i])
+                    if (this.virusUnitsObjList[j].GetComponent<VirusUnits>().Index == reachingList[i])
                     {
                         this.virusUnitsObjList[j].GetComponent<VirusUnits>().Reaching();
                         this.virusUnitsObjList.RemoveAt(j);
@@ -37,13 +37,13 @@ namespace VirusGame
                     }
                 }
             }
-            for (int k = 0; k < list.Count; k++)
+            for (int k = 0; k < reachingList.Count; k++)
             {
                 for (int l = 0; l < this.VirusUnitsReachingList.Count; l++)
                 {
-                    if (this.VirusUnitsReachingList[l] == list[k])
+                    if (this.VirusUnitsReachingList[l] == reachingList[k])
                     {
-                        this.VirusUnitsReachingList.Remove(list[k]);
+                        this.VirusUnitsReachingList.Remove(reachingList[k]);
                         break;
                     }
                 }
@@ -97,27 +97,26 @@ namespace VirusGame
 
         public void ShowMoveAction(int uid, int count, int corIndex, int startIndex, int endIndex)
         {
-            GameObject gameObject = null;
-            gameObject = UnityEngine.Object.Instantiate<GameObject>(this.Units);
-            gameObject.transform.SetParent(base.transform);
-            gameObject.transform.localRotation = Quaternion.Euler(Vector3.zero);
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-            gameObject.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+            GameObject unitsObj = UnityEngine.Object.Instantiate<GameObject>(this.Units);
+            unitsObj.transform.SetParent(base.transform);
+            unitsObj.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            unitsObj.transform.localScale = Vector3.one;
+            unitsObj.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+            unitsObj.GetComponent<RectTransform>().offsetMin = Vector2.zero;
             this.index += 1L;
-            gameObject.name = "Units_" + this.index;
+            unitsObj.name = "Units_" + this.index;
             VirusUnits virusUnits;
-            if (gameObject.GetComponent<VirusUnits>())
+            if (unitsObj.GetComponent<VirusUnits>())
             {
-                virusUnits = gameObject.GetComponent<VirusUnits>();
+                virusUnits = unitsObj.GetComponent<VirusUnits>();
             }
             else
             {
-                virusUnits = gameObject.AddComponent<VirusUnits>();
+                virusUnits = unitsObj.AddComponent<VirusUnits>();
             }
             virusUnits.Init(this.index);
-            gameObject.SetActive(true);
-            this.virusUnitsObjList.Add(gameObject);
+            unitsObj.SetActive(true);
+            this.virusUnitsObjList.Add(unitsObj);
             VirusUnitsInfo virusUnitsInfo = new VirusUnitsInfo();
             virusUnitsInfo.UserId = uid;
             virusUnitsInfo.Index = startIndex;
@@ -129,34 +128,32 @@ namespace VirusGame
 
         private List<Vector3> GetMoveRoute(VirusUnitsInfo _info, GameObject unit)
         {
-            VirusBase virusBaseByIndex = SimpleSingleton<VirusPlayingData>.Instance.GetVirusBaseByIndex(_info.Index);
-            VirusBase virusBaseByIndex2 = SimpleSingleton<VirusPlayingData>.Instance.GetVirusBaseByIndex(_info.TargetIndex);
-            unit.transform.position = virusBaseByIndex.transform.position;
-            return this.GetRouteList(virusBaseByIndex, virusBaseByIndex2, unit);
+            VirusBase startBase = SimpleSingleton<VirusPlayingData>.Instance.GetVirusBaseByIndex(_info.Index);
+            VirusBase endBase = SimpleSingleton<VirusPlayingData>.Instance.GetVirusBaseByIndex(_info.TargetIndex);
+            unit.transform.position = startBase.transform.position;
+            return this.GetRouteList(startBase, endBase, unit);
         }
 
         public List<Vector3> GetRouteList(VirusBase myVirus, VirusBase end, GameObject unit)
         {
             Debug.Log("GetRouteList");
-            Vector3 position = myVirus.transform.position;
-            Vector3 position2 = end.transform.position;
-            Vector3 vector = this.VirusGame.InverseTransformPoint(position);
-            Vector3 vector2 = this.VirusGame.InverseTransformPoint(position2);
-            float num = Vector3.Distance(vector, vector2) - end.Radius;
-            double num2 = (double)SimpleSingleton<VirusTools>.Instance.GetAngle(vector, vector2) / 180.0 * 3.1415926535897931;
-            List<Vector3> list = new List<Vector3>();
-            float num3 = 50f;
-            while (num3 < num)
+            Vector3 startPos = this.VirusGame.InverseTransformPoint(myVirus.transform.position);
+            Vector3 endPos = this.VirusGame.InverseTransformPoint(end.transform.position);
+            float distance = Vector3.Distance(startPos, endPos) - end.Radius;
+            double radian = SimpleSingleton<VirusTools>.Instance.GetAngle(startPos, endPos) / 180.0 * Math.PI;
+            List<Vector3> routePos = new List<Vector3>();
+            float step = 50f;
+            while (step < distance)
             {
-                double num4 = (double)num3 * Math.Sin(num2);
-                double num5 = (double)num3 * Math.Cos(num2);
-                Vector3 item = new Vector3((float)((double)unit.transform.localPosition.x + num5), (float)((double)unit.transform.localPosition.y + num4), 0f);
-                list.Add(item);
-                num3 += 50f;
+                double addY = step * Math.Sin(radian);
+                double addX = step * Math.Cos(radian);
+                Vector3 item = new Vector3((float)(unit.transform.localPosition.x + addX), (float)(unit.transform.localPosition.y + addY), 0f);
+                routePos.Add(item);
+                step += 50f;
             }
-            Vector3 item2 = new Vector3((float)((double)unit.transform.localPosition.x + (double)num * Math.Cos(num2)), (float)((double)unit.transform.localPosition.y + (double)num * Math.Sin(num2)), 0f);
-            list.Add(item2);
-            return new List<Vector3>(this.GetRingPos(myVirus, end, list));
+            Vector3 lastPos = new Vector3((float)(unit.transform.localPosition.x + distance * Math.Cos(radian)), (float)(unit.transform.localPosition.y + distance * Math.Sin(radian)), 0f);
+            routePos.Add(lastPos);
+            return new List<Vector3>(this.GetRingPos(myVirus, end, routePos));
         }
 
         private List<Vector3> GetRingPos(VirusBase myVirus, VirusBase end, List<Vector3> routePos)
@@ -164,25 +161,24 @@ namespace VirusGame
             List<Vector3> list = new List<Vector3>();
             for (int i = 0; i < routePos.Count; i++)
             {
-                bool flag = true;
+                bool isOutside = true;
                 foreach (VirusBase virusBase in SimpleSingleton<VirusPlayingData>.Instance.AllVirusBases.Values)
                 {
                     if (virusBase.Index != myVirus.Index && virusBase.Index != end.Index && Vector3.Distance(this.VirusGame.InverseTransformPoint(virusBase.transform.position), routePos[i]) <= virusBase.Radius)
                     {
-                        int num = -1;
-                        List<Vector3> list2 = this.CheckHaveNearCount(routePos, virusBase, i, ref num);
-                        if (list2.Count > 1)
+                        int endIndex = -1;
+                        List<Vector3> inside = this.CheckHaveNearCount(routePos, virusBase, i, ref endIndex);
+                        if (inside.Count > 1)
                         {
-                            if (num > 0 && num < routePos.Count)
+                            if (endIndex > 0 && endIndex < routePos.Count)
                             {
-                                Debug.Log("多个点在圆内：" + (num - i + 1));
-                                while (i < num)
+                                Debug.Log("多个点在圆内：" + (endIndex - i + 1));
+                                while (i < endIndex)
                                 {
-                                    int j = i;
-                                    i = j + 1;
+                                    i++;
                                 }
                             }
-                            List<Vector3> lineByTwoSpotAndCenter = this.GetNewSpotWithTwo(virusBase, list2);
+                            List<Vector3> lineByTwoSpotAndCenter = this.GetNewSpotWithTwo(virusBase, inside);
                             list.AddRange(lineByTwoSpotAndCenter);
                         }
                         else
@@ -191,11 +187,11 @@ namespace VirusGame
                             Vector3 item = this.GetCircularSpot(virusBase, routePos[i]);
                             list.Add(item);
                         }
-                        flag = false;
+                        isOutside = false;
                         break;
                     }
                 }
-                if (flag)
+                if (isOutside)
                 {
                     list.Add(routePos[i]);
                 }
@@ -224,12 +220,12 @@ namespace VirusGame
 
         private Vector3 GetCircularSpot(VirusBase virus, Vector3 spot)
         {
-            Vector3 vector = this.VirusGame.InverseTransformPoint(virus.transform.position);
-            vector.z = 0f;
-            double num = (double)SimpleSingleton<VirusTools>.Instance.GetAngle(vector, spot) / 180.0 * 3.1415926535897931;
-            double num2 = (double)virus.Radius * Math.Sin(num);
-            double num3 = (double)virus.Radius * Math.Cos(num);
-            return new Vector3((float)((double)virus.transform.localPosition.x + num3), (float)((double)virus.transform.localPosition.y + num2), 0f);
+            Vector3 center = this.VirusGame.InverseTransformPoint(virus.transform.position);
+            center.z = 0f;
+            double radian = SimpleSingleton<VirusTools>.Instance.GetAngle(center, spot) / 180.0 * Math.PI;
+            double addY = virus.Radius * Math.Sin(radian);
+            double addX = virus.Radius * Math.Cos(radian);
+            return new Vector3((float)(virus.transform.localPosition.x + addX), (float)(virus.transform.localPosition.y + addY), 0f);
         }
 
         private List<Vector3> GetNewSpotWithTwo(VirusBase nearVirus, List<Vector3> inside)
@@ -250,36 +246,36 @@ namespace VirusGame
         private List<Vector3> GetLineByTwoSpotAndCenter(VirusBase virus, Vector3 oneSpot, Vector3 twoSpot)
         {
             List<Vector3> list = new List<Vector3>();
-            float num = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, oneSpot);
-            float num2 = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, twoSpot);
-            bool angle = this.GetAngle(ref num, ref num2);
-            if (num == num2)
+            float oneAngle = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, oneSpot);
+            float twoAngle = SimpleSingleton<VirusTools>.Instance.GetAngle(virus.transform.localPosition, twoSpot);
+            bool isAnticlockwise = this.GetAngle(ref oneAngle, ref twoAngle);
+            if (oneAngle == twoAngle)
             {
                 list.Add(oneSpot);
                 return list;
             }
-            if (angle)
+            if (isAnticlockwise)
             {
-                while (num <= num2)
+                while (oneAngle <= twoAngle)
                 {
-                    num += 20f;
-                    double num3 = (double)num / 180.0 * 3.1415926535897931;
-                    double num4 = (double)virus.Radius * Math.Sin(num3);
-                    double num5 = (double)virus.Radius * Math.Cos(num3);
-                    Vector3 item = new Vector3((float)((double)virus.transform.localPosition.x + num5), (float)((double)virus.transform.localPosition.y + num4), 0f);
+                    oneAngle += 20f;
+                    double radian = oneAngle / 180.0 * Math.PI;
+                    double addY = virus.Radius * Math.Sin(radian);
+                    double addX = virus.Radius * Math.Cos(radian);
+                    Vector3 item = new Vector3((float)(virus.transform.localPosition.x + addX), (float)(virus.transform.localPosition.y + addY), 0f);
                     list.Add(item);
                 }
             }
             else
             {
-                while (num >= num2)
+                while (oneAngle >= twoAngle)
                 {
-                    num -= 20f;
-                    double num6 = (double)num / 180.0 * 3.1415926535897931;
-                    double num7 = (double)virus.Radius * Math.Sin(num6);
-                    double num8 = (double)virus.Radius * Math.Cos(num6);
-                    Vector3 item2 = new Vector3((float)((double)virus.transform.localPosition.x + num8), (float)((double)virus.transform.localPosition.y + num7), 0f);
-                    list.Add(item2);
+                    oneAngle -= 20f;
+                    double radian = oneAngle / 180.0 * Math.PI;
+                    double addY = virus.Radius * Math.Sin(radian);
+                    double addX = virus.Radius * Math.Cos(radian);
+                    Vector3 item = new Vector3((float)(virus.transform.localPosition.x + addX), (float)(virus.transform.localPosition.y + addY), 0f);
+                    list.Add(item);
                 }
             }
             return list;
