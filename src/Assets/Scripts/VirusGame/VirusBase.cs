@@ -110,8 +110,8 @@ namespace VirusGame
             this.ShowBaseAttribute();
             this.ShowAttribute(this.A_Type, this.Radius + 1);
 
-            (transform).GetComponent<RectTransform>().sizeDelta = new Vector2(Radius * 2, Radius * 2);
-            (Ring.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(RingRadius * 2, RingRadius * 2);
+            transform.GetComponent<RectTransform>().sizeDelta = new Vector2(Radius * 2, Radius * 2);
+            Ring.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(RingRadius * 2, RingRadius * 2);
             IsMeObj.transform.localPosition = new Vector3(0, Radius, 0);
             this.SetColorAndSize(RingRadius);
 
@@ -182,10 +182,10 @@ namespace VirusGame
                 {
                     var startBase = _PlayingData.GetVirusBaseByIndex(info.Index);
 
-                    int cuountResult = GetCount(startBase, startUser, Count, info.Count);
-                    if (cuountResult >= 0)
+                    int countResult = GetCount(startBase, startUser, Count, info.Count);
+                    if (countResult >= 0)
                     {
-                        this.Count = cuountResult;
+                        this.Count = countResult;
                         RefreshCountTxt();
                         bool checkIsVsLost = false;
                         if (info.UserId == SimpleSingleton<VirusData>.Instance.User.PlayerID) { checkIsVsLost = _PlayingData.CheckRealPlayerIsLost(); }
@@ -193,7 +193,7 @@ namespace VirusGame
                     }
                     else
                     {
-                        this.Count = Math.Abs(cuountResult);
+                        this.Count = Math.Abs(countResult);
                         var oldPlayer = userId;
                         ChangeUser(startUser, this.Count);
                         _PlayingData.ChangeHaveBase(oldPlayer, this, false);
@@ -423,8 +423,8 @@ namespace VirusGame
             dotGetPos.transform.localPosition = point;
             line.transform.position = dotGetPos.transform.position;
             line.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, (float)angle));
-            var ___Length = Vector3.Distance(worldPos, endPos) - RingRadius - r_Radius;
-            line.GetComponent<RectTransform>().sizeDelta = new Vector2(___Length, 5);
+            var lineLength = Vector3.Distance(worldPos, endPos) - RingRadius - r_Radius;
+            line.GetComponent<RectTransform>().sizeDelta = new Vector2(lineLength, 5);
             if (selectType.Contains(SelectType.Choose)) { return; }
             ChangeSelectType(SelectType.Choose, 9);
         }
@@ -502,12 +502,12 @@ namespace VirusGame
 
         public void SetColorAndSize(float radius)
         {
-            (colorObj0.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
-            (colorObj1.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
-            (colorObj2.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
-            (colorObj3.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
-            (colorObj4.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
-            (colorObj5.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
+            colorObj0.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
+            colorObj1.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
+            colorObj2.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
+            colorObj3.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
+            colorObj4.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
+            colorObj5.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(radius * 2, radius * 2);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace VirusGame
@@ -312,7 +311,7 @@ namespace VirusGame
             if (targetVirus != null)
             {
                 int curCount = 0;
-                List<VirusBase> attckVirus = new List<VirusBase>();
+                List<VirusBase> attackVirus = new List<VirusBase>();
                 for (int i = 0; i < VirusBaseList.Count; i++)
                 {
                     VirusBase virusBase = VirusBaseList[i];
@@ -324,7 +323,7 @@ namespace VirusGame
                     if (virusBase.Count > 50)
                     {
                         curCount += virusBase.Count / 2;
-                        attckVirus.Add(virusBase);
+                        attackVirus.Add(virusBase);
                         if (curCount * 0.8f >= targetVirus.Count)
                         {
                             break;
@@ -333,9 +332,9 @@ namespace VirusGame
                 }
                 if (curCount > targetVirus.Count)
                 {
-                    for (int i = 0; i < attckVirus.Count; i++)
+                    for (int i = 0; i < attackVirus.Count; i++)
                     {
-                        attckVirus[i].MoveTo(targetVirus.GetVirusInfo(), false);
+                        attackVirus[i].MoveTo(targetVirus.GetVirusInfo(), false);
                     }
                     return true;
                 }
@@ -425,7 +424,7 @@ namespace VirusGame
         }
 
         private int _time;
-        private int waiTime = 3;
+        private int waitTime = 3;
         public void UpdateCheck()
         {
             _time--;
@@ -434,7 +433,7 @@ namespace VirusGame
                 return;
             }
 
-            _time = waiTime;
+            _time = waitTime;
 
             if (VirusBaseList.Count <= 0)
             {
