@@ -161,7 +161,7 @@ public class TestLine : MonoBehaviour
         {
             tan = 0;
         }
-        float angle = Mathf.Atan(vector3.x / vector3.y) * 57.29578f + tan;
+        float angle = Mathf.Atan(vector3.x / vector3.y) * Mathf.Rad2Deg + tan;
         if (angle < 1)
         {
             angle += 360;

@@ -25,7 +25,7 @@ namespace GarleTix
             string str = Convert.ToBase64String(resultArray, 0, resultArray.Length);
 
             Debug.Log("加密后的content:" + str);
-            return Convert.ToBase64String(resultArray, 0, resultArray.Length);
+            return str;
         }
 
         ///AES 解密
