@@ -87,10 +87,10 @@ namespace VirusGame
             levelList1.Add(GetVirusBaseList("-564_-294", 150, 4, 200));
             levelList1.Add(GetVirusBaseList("-199_248", 150, 0, 200));
             levelList1.Add(GetVirusBaseList("264_-220", 150, 0, 200));
-            List<LevelPlayer> PlayerList6 = new List<LevelPlayer>();
-            PlayerList6.Add(GetLevelPlayer(1, 200));
-            PlayerList6.Add(GetLevelPlayer(2, 200));
-            AddLevelInfo(1, levelList1, PlayerList6);
+            List<LevelPlayer> PlayerList1 = new List<LevelPlayer>();
+            PlayerList1.Add(GetLevelPlayer(1, 200));
+            PlayerList1.Add(GetLevelPlayer(2, 200));
+            AddLevelInfo(1, levelList1, PlayerList1);
             //第二关
             List<LevelVirusBase> levelList2 = new List<LevelVirusBase>();
 
@@ -99,10 +99,10 @@ namespace VirusGame
             levelList2.Add(GetVirusBaseList("470_-294", 150, 2, 200));
             levelList2.Add(GetVirusBaseList("-675_-320", 150, 2, 200));
             levelList2.Add(GetVirusBaseList("0_-40", 150, 2, 200));
-            List<LevelPlayer> PlayerList7 = new List<LevelPlayer>();
-            PlayerList7.Add(GetLevelPlayer(1, 200));
-            PlayerList7.Add(GetLevelPlayer(2, 200));
-            AddLevelInfo(2, levelList2, PlayerList7);
+            List<LevelPlayer> PlayerList2 = new List<LevelPlayer>();
+            PlayerList2.Add(GetLevelPlayer(1, 200));
+            PlayerList2.Add(GetLevelPlayer(2, 200));
+            AddLevelInfo(2, levelList2, PlayerList2);
             //第三关
             List<LevelVirusBase> levelList3 = new List<LevelVirusBase>();
 
@@ -111,10 +111,10 @@ namespace VirusGame
             levelList3.Add(GetVirusBaseList("-700_-300", 150, 2, 200));
             levelList3.Add(GetVirusBaseList("700_-300", 150, 2, 200));
             levelList3.Add(GetVirusBaseList("0_-300", 150, 2, 200));
-            List<LevelPlayer> PlayerList8 = new List<LevelPlayer>();
-            PlayerList8.Add(GetLevelPlayer(1, 200));
-            PlayerList8.Add(GetLevelPlayer(2, 200));
-            AddLevelInfo(3, levelList3, PlayerList8);
+            List<LevelPlayer> PlayerList3 = new List<LevelPlayer>();
+            PlayerList3.Add(GetLevelPlayer(1, 200));
+            PlayerList3.Add(GetLevelPlayer(2, 200));
+            AddLevelInfo(3, levelList3, PlayerList3);
 
 
             //第四关
@@ -126,10 +126,10 @@ namespace VirusGame
             levelList4.Add(GetVirusBaseList("-200_-360", 150, 2, 200));
             levelList4.Add(GetVirusBaseList("600_-100", 150, 2, 200));
             levelList4.Add(GetVirusBaseList("-400_120", 150, 2, 200));
-            List<LevelPlayer> PlayerList9 = new List<LevelPlayer>();
-            PlayerList9.Add(GetLevelPlayer(1, 200));
-            PlayerList9.Add(GetLevelPlayer(2, 200));
-            AddLevelInfo(4, levelList4, PlayerList9);
+            List<LevelPlayer> PlayerList4 = new List<LevelPlayer>();
+            PlayerList4.Add(GetLevelPlayer(1, 200));
+            PlayerList4.Add(GetLevelPlayer(2, 200));
+            AddLevelInfo(4, levelList4, PlayerList4);
             //第五关
             List<LevelVirusBase> levelList5 = new List<LevelVirusBase>();
 
@@ -139,10 +139,10 @@ namespace VirusGame
             levelList5.Add(GetVirusBaseList("-200_-360", 150, 2, 200));
             levelList5.Add(GetVirusBaseList("600_-100", 150, 2, 200));
             levelList5.Add(GetVirusBaseList("-400_120", 150, 2, 200));
-            List<LevelPlayer> PlayerList10 = new List<LevelPlayer>();
-            PlayerList10.Add(GetLevelPlayer(1, 100));
-            PlayerList10.Add(GetLevelPlayer(2, 100));
-            AddLevelInfo(5, levelList5, PlayerList10);
+            List<LevelPlayer> PlayerList5 = new List<LevelPlayer>();
+            PlayerList5.Add(GetLevelPlayer(1, 100));
+            PlayerList5.Add(GetLevelPlayer(2, 100));
+            AddLevelInfo(5, levelList5, PlayerList5);
             //第六关
             List<LevelVirusBase> levelList6 = new List<LevelVirusBase>();
 
@@ -152,10 +152,10 @@ namespace VirusGame
             levelList6.Add(GetVirusBaseList("-200_-360", 150, 2, 200));
             levelList6.Add(GetVirusBaseList("600_-100", 150, 2, 200));
             levelList6.Add(GetVirusBaseList("-400_120", 150, 2, 200));
-            List<LevelPlayer> PlayerList11 = new List<LevelPlayer>();
-            PlayerList11.Add(GetLevelPlayer(1, 100));
-            PlayerList11.Add(GetLevelPlayer(2, 100));
-            AddLevelInfo(6, levelList6, PlayerList11);
+            List<LevelPlayer> PlayerList6 = new List<LevelPlayer>();
+            PlayerList6.Add(GetLevelPlayer(1, 100));
+            PlayerList6.Add(GetLevelPlayer(2, 100));
+            AddLevelInfo(6, levelList6, PlayerList6);
             //第七关
             List<LevelVirusBase> levelList7 = new List<LevelVirusBase>();
 
@@ -165,10 +165,10 @@ namespace VirusGame
             levelList7.Add(GetVirusBaseList("-200_-360", 100, 2, 200));
             levelList7.Add(GetVirusBaseList("600_-100", 100, 2, 200));
             levelList7.Add(GetVirusBaseList("-400_120", 100, 2, 200));
-            List<LevelPlayer> PlayerList12 = new List<LevelPlayer>();
-            PlayerList12.Add(GetLevelPlayer(1, 100));
-            PlayerList12.Add(GetLevelPlayer(2, 100));
-            AddLevelInfo(7, levelList7, PlayerList12);
+            List<LevelPlayer> PlayerList7 = new List<LevelPlayer>();
+            PlayerList7.Add(GetLevelPlayer(1, 100));
+            PlayerList7.Add(GetLevelPlayer(2, 100));
+            AddLevelInfo(7, levelList7, PlayerList7);
 
             //第八关
             List<LevelVirusBase> levelList8 = new List<LevelVirusBase>();
@@ -183,11 +183,11 @@ namespace VirusGame
             levelList8.Add(GetVirusBaseList("-600_-90", 100, 2, 200));
             levelList8.Add(GetVirusBaseList("480_250", 100, 2, 200));
             levelList8.Add(GetVirusBaseList("700_-30", 100, 2, 200));
-            List<LevelPlayer> PlayerList13 = new List<LevelPlayer>();
-            PlayerList13.Add(GetLevelPlayer(1, 100));
-            PlayerList13.Add(GetLevelPlayer(2, 100));
-            PlayerList13.Add(GetLevelPlayer(3, 100));
-            AddLevelInfo(8, levelList8, PlayerList13);
+            List<LevelPlayer> PlayerList8 = new List<LevelPlayer>();
+            PlayerList8.Add(GetLevelPlayer(1, 100));
+            PlayerList8.Add(GetLevelPlayer(2, 100));
+            PlayerList8.Add(GetLevelPlayer(3, 100));
+            AddLevelInfo(8, levelList8, PlayerList8);
 
             //第九关
             List<LevelVirusBase> levelList9 = new List<LevelVirusBase>();
@@ -202,11 +202,11 @@ namespace VirusGame
             levelList9.Add(GetVirusBaseList("-600_-90", 75, 2, 200));
             levelList9.Add(GetVirusBaseList("480_250", 100, 2, 200));
             levelList9.Add(GetVirusBaseList("700_-30", 100, 2, 200));
-            List<LevelPlayer> PlayerList14 = new List<LevelPlayer>();
-            PlayerList14.Add(GetLevelPlayer(1, 100));
-            PlayerList14.Add(GetLevelPlayer(2, 100));
-            PlayerList14.Add(GetLevelPlayer(3, 100));
-            AddLevelInfo(9, levelList9, PlayerList14);
+            List<LevelPlayer> PlayerList9 = new List<LevelPlayer>();
+            PlayerList9.Add(GetLevelPlayer(1, 100));
+            PlayerList9.Add(GetLevelPlayer(2, 100));
+            PlayerList9.Add(GetLevelPlayer(3, 100));
+            AddLevelInfo(9, levelList9, PlayerList9);
 
             //第10关
             List<LevelVirusBase> levelList10 = new List<LevelVirusBase>();
@@ -221,11 +221,11 @@ namespace VirusGame
             levelList10.Add(GetVirusBaseList("-295_-75", 75, 2, 200));
             levelList10.Add(GetVirusBaseList("378_250", 100, 2, 200));
             levelList10.Add(GetVirusBaseList("700_-30", 100, 2, 200));
-            List<LevelPlayer> PlayerList15 = new List<LevelPlayer>();
-            PlayerList15.Add(GetLevelPlayer(1, 100));
-            PlayerList15.Add(GetLevelPlayer(2, 100));
-            PlayerList15.Add(GetLevelPlayer(3, 100));
-            AddLevelInfo(10, levelList10, PlayerList15);
+            List<LevelPlayer> PlayerList10 = new List<LevelPlayer>();
+            PlayerList10.Add(GetLevelPlayer(1, 100));
+            PlayerList10.Add(GetLevelPlayer(2, 100));
+            PlayerList10.Add(GetLevelPlayer(3, 100));
+            AddLevelInfo(10, levelList10, PlayerList10);
             //第十一关
             List<LevelVirusBase> levelList11 = new List<LevelVirusBase>();
 
@@ -237,12 +237,12 @@ namespace VirusGame
             levelList11.Add(GetVirusBaseList("300_-100", 75, 2, 200));
             levelList11.Add(GetVirusBaseList("-300_100", 100, 2, 200));
             levelList11.Add(GetVirusBaseList("-300_-100", 75, 2, 200));
-            List<LevelPlayer> PlayerList16 = new List<LevelPlayer>();
-            PlayerList16.Add(GetLevelPlayer(1, 100));
-            PlayerList16.Add(GetLevelPlayer(2, 100));
-            PlayerList16.Add(GetLevelPlayer(3, 100));
-            PlayerList16.Add(GetLevelPlayer(4, 100));
-            AddLevelInfo(11, levelList11, PlayerList16);
+            List<LevelPlayer> PlayerList11 = new List<LevelPlayer>();
+            PlayerList11.Add(GetLevelPlayer(1, 100));
+            PlayerList11.Add(GetLevelPlayer(2, 100));
+            PlayerList11.Add(GetLevelPlayer(3, 100));
+            PlayerList11.Add(GetLevelPlayer(4, 100));
+            AddLevelInfo(11, levelList11, PlayerList11);
 
             //第12关
             List<LevelVirusBase> levelList12 = new List<LevelVirusBase>();
@@ -257,12 +257,12 @@ namespace VirusGame
             levelList12.Add(GetVirusBaseList("-600_-90", 75, 2, 200));
             levelList12.Add(GetVirusBaseList("480_250", 75, 2, 200));
             levelList12.Add(GetVirusBaseList("700_-30", 75, 2, 200));
-            List<LevelPlayer> PlayerList17 = new List<LevelPlayer>();
-            PlayerList17.Add(GetLevelPlayer(1, 100));
-            PlayerList17.Add(GetLevelPlayer(2, 100));
-            PlayerList17.Add(GetLevelPlayer(3, 100));
-            PlayerList17.Add(GetLevelPlayer(4, 100));
-            AddLevelInfo(12, levelList12, PlayerList17);
+            List<LevelPlayer> PlayerList12 = new List<LevelPlayer>();
+            PlayerList12.Add(GetLevelPlayer(1, 100));
+            PlayerList12.Add(GetLevelPlayer(2, 100));
+            PlayerList12.Add(GetLevelPlayer(3, 100));
+            PlayerList12.Add(GetLevelPlayer(4, 100));
+            AddLevelInfo(12, levelList12, PlayerList12);
             #endregion
             Debug.Log("AddConfig-ok");
         }
