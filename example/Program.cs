@@ -1,5 +1,5 @@
 // The host's part (Unity is not here): starts the game on the root object "VirusGame", steps frames
-// of 0.02 s, reads one command a line from standard input and shows the screen as text (design.md §6).
+// of 0.02 s, reads one command a line from standard input and shows the screen as text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not here, not rebuilt): math, time, input, camera, resources, files and sound,
-// only the members the game calls (see design.md §3.1).
+// only the members the game calls.
 using System;
 using System.Collections.Generic;
 using System.IO;

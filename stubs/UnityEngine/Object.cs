@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not here, not rebuilt): objects, components and their life cycle,
-// only the members the game calls. No scene: Find and GetComponent make blank placeholders (see design.md §3.1).
+// only the members the game calls. No scene: Find and GetComponent make blank placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
