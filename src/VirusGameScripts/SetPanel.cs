@@ -46,7 +46,7 @@ namespace VirusGame
     public class AwardShowInfo {
         public Button btn;
         public GameObject signObj;
-        public Text lableTxt;
+        public Text labelTxt;
         public Text countTxt;
         public int count = 1;
         public int awardCount = 1;
@@ -95,7 +95,7 @@ namespace VirusGame
                 _info.count = _index;
                 _info.btn = go.GetComponent<Button>();
                 _info.signObj = go.transform.Find("sign").gameObject;
-                _info.lableTxt = go.transform.Find("Label").GetComponent<Text>();
+                _info.labelTxt = go.transform.Find("Label").GetComponent<Text>();
                 _info.countTxt = go.transform.Find("count").GetComponent<Text>();
 
                 AwardShowInfoDic[_index] = _info;
@@ -180,7 +180,7 @@ namespace VirusGame
                     if (_info != null) {
                         AwardShowInfoList[i].awardCount = _info.Count;
                         AwardShowInfoList[i].countTxt.text = _info.Count + " 体力";
-                        AwardShowInfoList[i].lableTxt.text = "签到 " + AwardShowInfoList[i].count + " 次";
+                        AwardShowInfoList[i].labelTxt.text = "签到 " + AwardShowInfoList[i].count + " 次";
                     }
                 }
             }
